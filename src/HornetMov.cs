@@ -114,6 +114,8 @@ public class HornetMov : MonoBehaviour
                 GameObject.Find("Layers").GetComponent<Layer>().healTile(tileToInfect);
             }
             state = states.fleeing;
+            // A fleeing hornet no longer infects the tile it left.
+            StopAllCoroutines();
             // Atan gives the angle of the line to the player, and adding PI when the player lies
             // to the +x side points the flee target away from them. If both x values are equal the
             // divide gives infinity and Atan returns plus or minus PI/2.
@@ -133,7 +135,7 @@ public class HornetMov : MonoBehaviour
     
     /// <summary>
     /// Three seconds of attacking before the infection starts; a player contact in that time sends
-    /// the hornet fleeing, but the coroutine still runs.
+    /// the hornet fleeing and stops the coroutine.
     /// </summary>
     IEnumerator Infecting(float time)
     {

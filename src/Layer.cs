@@ -268,9 +268,8 @@ public class Layer : MonoBehaviour
         if(randomTileList[currentLayer].Count == 0 || movePlatformUp){
             return null;
         }
-        // The int overload of Random.Range excludes its upper bound, and the -1 also means the
-        // last entry is never picked. With a single entry, Range(0,0) returns 0.
-        int random = (int) Mathf.Floor(Random.Range(0, randomTileList[currentLayer].Count -1));
+        // The int overload of Random.Range excludes its upper bound, so any entry can be picked.
+        int random = (int) Mathf.Floor(Random.Range(0, randomTileList[currentLayer].Count));
         
         GameObject chosenTile = randomTileList[currentLayer][random];
         

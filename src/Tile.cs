@@ -80,9 +80,8 @@ public class Tile : MonoBehaviour
         
         yield return new WaitForSeconds(time); 
 
-        // Scale equals 100 minus the decay, so at 0 decay the inner comb is 100 times its prefab
-        // size.
-        innerComb.transform.localScale = Vector3.one * (100 - percDecay);
+        // Scale is the share left, so the inner comb shrinks from its size to nothing as the tile dies.
+        innerComb.transform.localScale = Vector3.one * (100 - percDecay) * 0.01f;
         
         
         Color newC = c;
