@@ -86,8 +86,9 @@ public class Layer : MonoBehaviour
     {
         
         // Triggers when 70% of a layer's tiles are dead. With 400 tiles, 280 deaths leave 120/400
-        // = 0.3. Only two layer changes happen, so randomTileList needs at least three layers.
-        if(((gridX*gridY - deathTotal) / (gridX * gridY)) <= 0.3 && currentLayer <= 1)
+        // = 0.3f, a float like the share it is compared with. Only two layer changes happen, so
+        // randomTileList needs at least three layers.
+        if(((gridX*gridY - deathTotal) / (gridX * gridY)) <= 0.3f && currentLayer <= 1)
         {
             deathTotal = 0;   
             endGame = true;
@@ -173,7 +174,7 @@ public class Layer : MonoBehaviour
     private IEnumerator NextInfectedTile(float waitTime, GameObject infectedTile, int numOfCoroutines)
     {
 
-        // Neighbours are looked up on the current layer only, by matching exact x and z, so
+        // Neighbours are looked up on the current layer only, by matching x and z within 1e-5, so
         // spacing and 0.88 must match the layout in Awake.
         List<Vector3> neighbourTilesPositions = FindNeighbourPositions(infectedTile);
         infectedTile.GetComponent<Tile>().setInfection();
@@ -241,7 +242,8 @@ public class Layer : MonoBehaviour
     {
         foreach (GameObject tile in allLayerList[currentLayer])
         {
-            if (tile.gameObject.transform.position.x == tilePosition.x && tile.gameObject.transform.position.z == tilePosition.z)
+            // Compared as the engine compares vectors, since the offsets and the layout round apart.
+            if (new Vector3(tile.transform.position.x, 0, tile.transform.position.z) == new Vector3(tilePosition.x, 0, tilePosition.z))
             {
                 return tile;
             }
