@@ -21,7 +21,7 @@ public static class Program
             if (words.SequenceEqual(new[] { "click" }))
             {
                 Object.FindObjectsOfType<ScreenManager>().First().OnButtonClick();
-                Engine.Run(0);
+                Engine.Run(Time.deltaTime);
             }
             else if (words.Length == 0 || !float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
             {
