@@ -243,7 +243,7 @@ public class Layer : MonoBehaviour
         foreach (GameObject tile in allLayerList[currentLayer])
         {
             // Compared as the engine compares vectors, since the offsets and the layout round apart.
-            if (new Vector3(tile.transform.position.x, 0, tile.transform.position.z) == new Vector3(tilePosition.x, 0, tilePosition.z))
+            if (new Vector3(tile.gameObject.transform.position.x, 0, tile.gameObject.transform.position.z) == new Vector3(tilePosition.x, 0, tilePosition.z))
             {
                 return tile;
             }

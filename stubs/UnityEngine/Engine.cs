@@ -86,9 +86,11 @@ namespace UnityEngine
                 fresh.ForEach(b => Call(b.awake));
                 fresh.ForEach(b => Call(b.start));
             }
-            Behaviours(true).ForEach(b => { if (b.gameObject.activeInHierarchy) Call(b.fixedUpdate); });
+            // Objects made during the step wait for their Start; one deactivated gets no more messages.
+            List<MonoBehaviour> started = Behaviours(true);
+            started.ForEach(b => { if (b.gameObject.activeInHierarchy) Call(b.fixedUpdate); });
             Triggers();
-            Behaviours(true).ForEach(b => { if (b.gameObject.activeInHierarchy) Call(b.update); });
+            started.ForEach(b => { if (b.gameObject.activeInHierarchy) Call(b.update); });
             foreach (Coroutine c in coroutines.ToList())
                 if (!c.done && c.due <= step && c.owner.gameObject.activeInHierarchy) c.Resume();
             coroutines.RemoveAll(c => c.done || !c.owner.gameObject.activeInHierarchy);
