@@ -51,9 +51,10 @@ public static class Program
         {
             Layer layer = layers.GetComponent<Layer>();
             Tile[] tiles = layers.transform.Cast<Transform>().Select(t => t.GetComponent<Tile>()).ToArray();
+            int perLayer = (int)(layer.gridX * layer.gridY);
             for (int l = 0; l < layer.layerNumber; l++)
             {
-                var inLayer = tiles.Skip(l * (int)(layer.gridX * layer.gridY)).Take((int)(layer.gridX * layer.gridY)).ToList();
+                var inLayer = tiles.Skip(l * perLayer).Take(perLayer).ToList();
                 int dead = inLayer.Count(t => !t.gameObject.activeSelf), decaying = inLayer.Count(t => t.gameObject.activeSelf && !t.isHealed());
                 status.Append($" layer{l}: {inLayer.Count - dead - decaying} healthy {decaying} decaying {dead} dead");
             }

@@ -60,8 +60,7 @@ namespace UnityEngine
         // Takes the object and its children out of the scene: it never runs, and Instantiate copies it.
         public static GameObject Prefab(GameObject prefab)
         {
-            objects.Remove(prefab);
-            foreach (Transform child in prefab.transform) Prefab(child.gameObject);
+            Remove(prefab, false);
             return prefab;
         }
 
@@ -94,7 +93,7 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToList())
                 if (!c.done && c.due <= step && c.owner.gameObject.activeInHierarchy) c.Resume();
             coroutines.RemoveAll(c => c.done || !c.owner.gameObject.activeInHierarchy);
-            destroying.ForEach(Remove);
+            destroying.ForEach(o => Remove(o, true));
             destroying.Clear();
             LoadAskedScene();
         }
@@ -147,11 +146,12 @@ namespace UnityEngine
                     if (message(b) is Action<Collider> handler) Call(() => handler(other));
         }
 
-        private static void Remove(GameObject obj)
+        // Takes the object and its children out of the scene.
+        private static void Remove(GameObject obj, bool destroy)
         {
-            obj.destroyed = true;
+            obj.destroyed |= destroy;
             objects.Remove(obj);
-            foreach (Transform child in obj.transform) Remove(child.gameObject);
+            foreach (Transform child in obj.transform) Remove(child.gameObject, destroy);
         }
 
         private static void LoadAskedScene()
