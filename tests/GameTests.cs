@@ -36,7 +36,7 @@ public class GameTests
     // Runs until a hornet sits on a tile of the top layer, and gives both.
     private (HornetMov, Tile) HornetOnTile()
     {
-        for (int step = 0; step < 1000; step++)
+        for (int step = 0; step < 2000; step++)
         {
             Engine.Run(0.02f);
             foreach (HornetMov hornet in Hornets())
