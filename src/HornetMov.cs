@@ -24,8 +24,8 @@ public class HornetMov : MonoBehaviour
     void Start()
     {
         speed *= Random.Range(0.8f,1.5f);
-        findTarget();
         state = states.moving;
+        findTarget();
     }
 
     void FixedUpdate()

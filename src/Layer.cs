@@ -113,7 +113,7 @@ public class Layer : MonoBehaviour
 
         // endGame stays set until the new layer's tiles reach y = -0.5. While it is set, tiles at
         // y >= 0, meaning the old surface, kill themselves.
-        if(randomTileList[currentLayer][0].transform.position.y >= -0.5)
+        if(allLayerList[currentLayer][0].transform.position.y >= -0.5)
         {
             endGame = false;
         }
@@ -123,7 +123,7 @@ public class Layer : MonoBehaviour
 
             // This is checked every physics step once the layer reaches 0, so several Wait
             // coroutines start, and the first to finish clears the flag.
-            if(randomTileList[currentLayer][0].transform.position.y >= 0) 
+            if(allLayerList[currentLayer][0].transform.position.y >= 0) 
             {
                 StartCoroutine(Wait(2));
             } 

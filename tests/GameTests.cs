@@ -1,6 +1,8 @@
 // Each test builds TestAI with the start's own code and runs the engine's loop for the game time it
 // needs. The draws are random, so the tests check what holds whatever they are.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -243,7 +245,7 @@ public class GameTests
     }
 
     [Fact]
-    public void LastTileOfThePoolCanBeDrawnAndATileUnderRepairIgnoresInfection()
+    public void LastTileOfThePoolCanBeDrawnAnEmptyPoolSendsHornetsOffAndATileUnderRepairIgnoresInfection()
     {
         while (layer.GetRandomTile()) { }
         var drawnFirst = new HashSet<GameObject>();
@@ -255,6 +257,18 @@ public class GameTests
             layer.GetRandomTile();
         }
         Assert.Equal(2, drawnFirst.Count);
+
+        // With the pool empty, a new hornet heads off and is destroyed at the ring, and no script
+        // throws. The players stand off the board, so that neither turns it.
+        Find("Player1").position = Find("Player2").position = new Vector3(0, 0, 40);
+        TextWriter stdout = Console.Out, log = new StringWriter();
+        Console.SetOut(log);
+        GameObject hornet = Object.Instantiate(GameObject.Find("GameManager").GetComponent<waveGenerator>().hornet, Vector3.zero, Quaternion.identity);
+        for (Vector3 was = Vector3.one; hornet && hornet.transform.position != was; Engine.Run(0.02f))
+            was = hornet.transform.position;
+        Console.SetOut(stdout);
+        Assert.False(hornet);
+        Assert.DoesNotContain("Exception", log.ToString());
 
         Tile tile = tiles[210];
         Find("Player1").position = tile.transform.position;
