@@ -51,12 +51,12 @@ public class Queen : MonoBehaviour
         StartCoroutine(Wait(4));
     }
 
-    // Update is called once per frame
-    void Update()
+    // Called at the physics rate, like the trigger stay that clears isFalling.
+    void FixedUpdate()
     {
 
-        // isFalling is set every frame the queen moves and is cleared only while she touches a
-        // tile. With no tile under her, she drops 5 units per second toward the lava.
+        // isFalling is set every physics step the queen moves and is cleared only while she touches
+        // a tile. With no tile under her, she drops 5 units per second toward the lava.
         if(this.tag != "queenWasp" && isFalling)
         {
             transform.position = Vector3.MoveTowards(transform.position, transform.position + Vector3.down * 5, Time.deltaTime * 5);
