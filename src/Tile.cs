@@ -69,8 +69,10 @@ public class Tile : MonoBehaviour
     void kill()
     {
         endGame = true;
-        isTileInfected = true;
         isBeingRepaired = -1;
+        // A tile that already decays keeps its one decay chain.
+        if(isTileInfected) { return; }
+        isTileInfected = true;
 
         percDecay += 5;
         StartCoroutine(decay(0));
