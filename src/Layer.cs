@@ -243,7 +243,7 @@ public class Layer : MonoBehaviour
         foreach (GameObject tile in allLayerList[currentLayer])
         {
             // Compared as the engine compares vectors, since the offsets and the layout round apart.
-            if (new Vector3(tile.gameObject.transform.position.x, 0, tile.gameObject.transform.position.z) == new Vector3(tilePosition.x, 0, tilePosition.z))
+            if (new Vector3(tile.transform.position.x, 0, tile.transform.position.z) == new Vector3(tilePosition.x, 0, tilePosition.z))
             {
                 return tile;
             }
@@ -271,7 +271,7 @@ public class Layer : MonoBehaviour
             return null;
         }
         // The int overload of Random.Range excludes its upper bound, so any entry can be picked.
-        int random = (int) Mathf.Floor(Random.Range(0, randomTileList[currentLayer].Count));
+        int random = Random.Range(0, randomTileList[currentLayer].Count);
         
         GameObject chosenTile = randomTileList[currentLayer][random];
         

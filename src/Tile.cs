@@ -87,8 +87,8 @@ public class Tile : MonoBehaviour
         
         
         Color newC = c;
-        newC.r -= ((float)percDecay)*0.01f;
-        newC.g -= ((float)percDecay)*0.01f;
+        newC.r -= percDecay*0.01f;
+        newC.g -= percDecay*0.01f;
 
         innerComb.GetComponent<Renderer>().material.SetColor("_Color", newC);
 

@@ -79,7 +79,6 @@ namespace UnityEngine
         public static float Cos(float f) => MathF.Cos(f);
         public static float Sin(float f) => MathF.Sin(f);
         public static float Atan(float f) => MathF.Atan(f);
-        public static float Floor(float f) => MathF.Floor(f);
         public static float Log(float f) => MathF.Log(f);
     }
 
